@@ -17,10 +17,10 @@ namespace com.peldero {
             PdfReader reader=null;
             try {
                 reader = new PdfReader(pdf);
-                PRAcroForm form = reader.AcroForm;
+                PrAcroForm form = reader.AcroForm;
                 // A PDF without a form yields an empty table rather than an error.
                 if (form != null) {
-                    foreach (PRAcroForm.FieldInformation fi in form.Fields) {
+                    foreach (PrAcroForm.FieldInformation fi in form.Fields) {
                         // Field names can repeat across widgets, and Hashtable.Add throws on a
                         // duplicate key, so only the first one is kept.
                         if (!table.Contains(fi.Name)) table.Add(fi.Name, null);

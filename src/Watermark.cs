@@ -193,7 +193,7 @@ namespace com.peldero {
                     _content.SetFontAndSize(_footerFont, 8f);
                     // This sets only the stroke colour, while ShowText fills the glyphs, so the
                     // text marks keep the current fill colour.
-                    _content.SetColorStroke(Color.RED);
+                    _content.SetColorStroke(BaseColor.Red);
                     _content.MoveText(tm.X, tm.Y);
                     _content.ShowText(tm.Text);
                     _content.EndText();
