@@ -176,9 +176,9 @@ namespace com.peldero {
             if (headerStr.Length > 0) {
                 _content.BeginText();
                 _content.SetFontAndSize(_headerFont, 10f);
-                // The header baseline is fixed at y 485, not taken from the page height, so it
-                // sits near the top only on pages about 500 units high.
-                _content.ShowTextAligned(Element.ALIGN_CENTER, headerStr, writer.PageSize.Width / 2, 485, 0);
+                // The header baseline is 15 units below the top edge of each page, as the footer's is
+                // 15 above the bottom.
+                _content.ShowTextAligned(Element.ALIGN_CENTER, headerStr, writer.PageSize.Width / 2, writer.PageSize.Height - 15, 0);
                 _content.EndText();
             }
             if (footerStr.Length > 0) {
@@ -191,9 +191,7 @@ namespace com.peldero {
                 foreach (TextMark tm in texts.Values) {
                     _content.BeginText();
                     _content.SetFontAndSize(_footerFont, 8f);
-                    // This sets only the stroke colour, while ShowText fills the glyphs, so the
-                    // text marks keep the current fill colour.
-                    _content.SetColorStroke(BaseColor.Red);
+                    _content.SetColorFill(BaseColor.Red);
                     _content.MoveText(tm.X, tm.Y);
                     _content.ShowText(tm.Text);
                     _content.EndText();

@@ -90,6 +90,7 @@ namespace com.peldero.Tests {
                 var mark = page.GetWords().Single(w => w.Text == "CONFIDENTIAL");
                 Assert.Equal(5, mark.BoundingBox.Left, 0.5);
                 Assert.Equal(20, mark.Letters[0].StartBaseLine.Y, 0.5);
+                Assert.All(mark.Letters, l => Assert.Equal((1.0, 0.0, 0.0), l.Color.ToRGBValues()));
                 var bounds = page.GetImages().Single().Bounds;
                 Assert.Equal((10.0, 50.0, 100.0, 50.0), (Math.Round(bounds.Left), Math.Round(bounds.Bottom), Math.Round(bounds.Width), Math.Round(bounds.Height)));
             }
@@ -105,7 +106,7 @@ namespace com.peldero.Tests {
                 Assert.Equal((sizes[i].Width, sizes[i].Height), ((float)page.Width, (float)page.Height));
                 var words = page.GetWords().ToList();
                 Assert.InRange(words.Single(w => w.Text == "Page").BoundingBox.Top, 0, page.Height);
-                Assert.Contains(words, w => w.Text == "Head");
+                Assert.InRange(page.Height - words.Single(w => w.Text == "Head").BoundingBox.Top, 0, 20);
                 Assert.InRange(words.Single(w => w.Text == "Foot").BoundingBox.Bottom, 0, 20);
                 Assert.Single(page.GetImages());
             }
