@@ -30,11 +30,6 @@ namespace com.peldero.Tests {
             return os.ToArray();
         }
 
-        static string Text(byte[] pdf) {
-            using PdfDocument doc = PdfDocument.Open(pdf);
-            return string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-        }
-
         [Fact]
         public void ParserFormListsEachFieldOnceWithNullValue() {
             Hashtable fields = FormUtils.ParserForm(form);
@@ -60,10 +55,10 @@ namespace com.peldero.Tests {
         }
 
         static void AssertFlattened(byte[] pdf, params string[] values) {
-            using (PdfDocument doc = PdfDocument.Open(pdf)) {
-                Assert.True(!doc.TryGetForm(out var acroForm) || acroForm.Fields.Count == 0);
-            }
-            foreach (string value in values) Assert.Contains(value, Text(pdf));
+            using PdfDocument doc = PdfDocument.Open(pdf);
+            Assert.True(!doc.TryGetForm(out var acroForm) || acroForm.Fields.Count == 0);
+            string text = string.Join(" ", doc.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
+            foreach (string value in values) Assert.Contains(value, text);
         }
 
         [Fact]
