@@ -7,10 +7,7 @@ using com.peldero;
 // Lists the form's fields, fills and flattens the form, then adds a header and a footer.
 byte[] pdf = File.ReadAllBytes(args[0]);
 Hashtable fields = FormUtils.ParserForm(pdf);
-foreach (string name in new ArrayList(fields.Keys)) {
-    Console.WriteLine(name);
-    fields[name] = string.Empty;
-}
+foreach (string name in fields.Keys) Console.WriteLine(name);
 byte[] filled;
 if (args.Length > 2 && args[2].EndsWith(".fdf")) {
     filled = FdfMerge.doMerge(pdf, File.ReadAllBytes(args[2]));

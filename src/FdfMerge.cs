@@ -52,8 +52,8 @@ namespace com.peldero {
         /// <param name="fields">表单字段名称和值</param>
         /// <returns></returns>
         public static byte[] doMerge(byte[] pdf, Hashtable fields) {
-            // Each value is written with ToString, so a null value in the table throws before any
-            // output is made.
+            // Each value is written with ToString; a field left null in the table is not filled and
+            // keeps what the form holds.
             PdfReader reader = null;
             MemoryStream os = new MemoryStream();
             try {
@@ -63,6 +63,7 @@ namespace com.peldero {
                 AcroFields form = stamper.AcroFields;
                 // Keys are cast to string, so a table with non-string keys fails here.
                 foreach (string key in fields.Keys) {
+                    if (fields[key] == null) continue;
                     string val = fields[key].ToString();
                     form.SetField(key, val);
                 }

@@ -73,6 +73,9 @@ namespace com.peldero.Tests {
             fields["name"] = "Alice";
             fields["city"] = "Paris";
             AssertFlattened(FdfMerge.doMerge(form, fields), "Alice", "Paris");
+            // a field left null is not filled
+            fields["city"] = null;
+            AssertFlattened(FdfMerge.doMerge(form, fields), "Alice");
         }
 
         [Fact]
