@@ -35,9 +35,9 @@ namespace com.peldero {
 
             //对图片缩放的算法就是根据图片和该域的大小，计算出一个中间值multi,能作为图大和小元素重新设置大小的依据
 
-            if (imagewidth != imageheight) {
+            if (imagewidth != imageheight || w != h) {
                 //第一次，按比例缩放
-                if (imagewidth > imageheight) {//水平长
+                if (imagewidth >= imageheight) {//水平长
                     multi = (float)imagewidth / (float)w;
                     tmpW = w;
                     tmpH = (float)imageheight / multi;

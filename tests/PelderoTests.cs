@@ -115,6 +115,7 @@ namespace com.peldero.Tests {
         [InlineData("logox10y20w100h20olb", 200, 100, 10, 20, 40, 20)]   // 宽图，高度仍超出
         [InlineData("logox10y20w100h80Occ", 50, 100, 40, 20, 40, 80)]    // 高图，居中
         [InlineData("logox10y20w20h80ort", 50, 100, 10, 60, 20, 40)]     // 高图，宽度仍超出
+        [InlineData("logox10y20w100h80", 100, 100, 30, 20, 80, 80)]      // 方图，默认右上角
         public void LogoFitsImageInBoxAndAligns(string id, float imageWidth, float imageHeight, float x, float y, float w, float h) {
             Image img = new Logo(id, png, imageWidth, imageHeight)._Logo;
             Assert.Equal((x, y, w, h), (img.AbsoluteX, img.AbsoluteY, img.ScaledWidth, img.ScaledHeight));
