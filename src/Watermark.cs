@@ -45,8 +45,12 @@ namespace com.peldero {
                     page = writer.GetImportedPage(reader, i);
                     int rotation = reader.GetPageRotation(i);
                     // 旋转  
-                    if (rotation == 90 || rotation == 270) {
+                    if (rotation == 90) {
                         content.AddTemplate(page, 0.0f, -1.0f, 1.0f, 0.0f, 0, reader.GetPageSizeWithRotation(i).Height);
+                    } else if (rotation == 270) {
+                        content.AddTemplate(page, 0.0f, 1.0f, -1.0f, 0.0f, reader.GetPageSizeWithRotation(i).Width, 0);
+                    } else if (rotation == 180) {
+                        content.AddTemplate(page, -1.0f, 0.0f, 0.0f, -1.0f, reader.GetPageSizeWithRotation(i).Width, reader.GetPageSizeWithRotation(i).Height);
                     } else {
                         content.AddTemplate(page, 1f, 0, 0, 1, 0, 0);
                     }
@@ -96,8 +100,12 @@ namespace com.peldero {
                     page = writer.GetImportedPage(reader, i);
                     int rotation = reader.GetPageRotation(i);
                     // 旋转  
-                    if (rotation == 90 || rotation == 270) {
+                    if (rotation == 90) {
                         content.AddTemplate(page, 0.0f, -1.0f, 1.0f, 0.0f, 0, reader.GetPageSizeWithRotation(i).Height);
+                    } else if (rotation == 270) {
+                        content.AddTemplate(page, 0.0f, 1.0f, -1.0f, 0.0f, reader.GetPageSizeWithRotation(i).Width, 0);
+                    } else if (rotation == 180) {
+                        content.AddTemplate(page, -1.0f, 0.0f, 0.0f, -1.0f, reader.GetPageSizeWithRotation(i).Width, reader.GetPageSizeWithRotation(i).Height);
                     } else {
                         content.AddTemplate(page, 1f, 0, 0, 1, 0, 0);
                     }
@@ -156,17 +164,18 @@ namespace com.peldero {
             if (logo != null && logo.Length > 0) {
                 img = iTextSharp.text.Image.GetInstance(logo);
                 img.ScalePercent(30f);
-                // The logo position is fixed from the first page size, at 30% scale, centred
-                // horizontally and 40 units below the top edge.
-                img.SetAbsolutePosition(writer.PageSize.Width / 2 - img.ScaledWidth / 2, writer.PageSize.Height - 40 - img.ScaledHeight);
             }
         }
         public void OnStartPage(PdfWriter writer, Document document) {
         }
 
         public void OnEndPage(PdfWriter writer, Document document) {
-            // The same Image instance is added on every page.
-            if (img != null) _content.AddImage(img);
+            // The same Image instance is added on every page, at 30% scale, centred horizontally and
+            // 40 units below the top edge of that page.
+            if (img != null) {
+                img.SetAbsolutePosition(writer.PageSize.Width / 2 - img.ScaledWidth / 2, writer.PageSize.Height - 40 - img.ScaledHeight);
+                _content.AddImage(img);
+            }
 
             if (logos != null) {
                 foreach (Logo l in logos.Values) {

@@ -7,6 +7,7 @@ using com.peldero;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using PdfDocument = UglyToad.PdfPig.PdfDocument;
+using TextOrientation = UglyToad.PdfPig.Content.TextOrientation;
 using Xunit;
 
 namespace com.peldero.Tests {
@@ -82,9 +83,10 @@ namespace com.peldero.Tests {
         public void AddHeaderFooterStampsRedTextMarksAndLogosOnEveryPage() {
             Hashtable texts = new Hashtable { { "t1", new TextMark("t1", "CONFIDENTIAL") } };
             Hashtable logos = new Hashtable { { "l1", new Logo("logox10y20w100h80", png, 200, 100) } };
-            using PdfDocument doc = PdfDocument.Open(Watermark.AddHeaderFooter(Pages(PageSize.A4, PageSize.A5), texts, logos));
-            Assert.Equal(2, doc.NumberOfPages);
+            using PdfDocument doc = PdfDocument.Open(Watermark.AddHeaderFooter(Pages(PageSize.A4, PageSize.A5.Rotate().Rotate(), PageSize.A5.Rotate().Rotate().Rotate()), texts, logos));
+            Assert.Equal(3, doc.NumberOfPages);
             foreach (var page in doc.GetPages()) {
+                Assert.Equal(TextOrientation.Horizontal, page.GetWords().Single(w => w.Text == "Page").TextOrientation);
                 var mark = page.GetWords().Single(w => w.Text == "CONFIDENTIAL");
                 Assert.Equal(5, mark.BoundingBox.Left, 0.5);
                 Assert.Equal(20, mark.Letters[0].StartBaseLine.Y, 0.5);
@@ -96,17 +98,20 @@ namespace com.peldero.Tests {
 
         [Fact]
         public void AddHeaderFooterKeepsPageSizesAndStampsHeaderFooterAndLogo() {
-            Rectangle[] sizes = { PageSize.A4, PageSize.A4.Rotate(), new Rectangle(300, 200) };
+            Rectangle[] sizes = { PageSize.A4, PageSize.A4.Rotate(), PageSize.A4.Rotate().Rotate(), PageSize.A4.Rotate().Rotate().Rotate(), new Rectangle(300, 200) };
             using PdfDocument doc = PdfDocument.Open(Watermark.AddHeaderFooter(Pages(sizes), "Head", "Foot", png));
-            Assert.Equal(3, doc.NumberOfPages);
+            Assert.Equal(sizes.Length, doc.NumberOfPages);
             for (int i = 0; i < sizes.Length; i++) {
                 var page = doc.GetPage(i + 1);
                 Assert.Equal((sizes[i].Width, sizes[i].Height), ((float)page.Width, (float)page.Height));
                 var words = page.GetWords().ToList();
-                Assert.InRange(words.Single(w => w.Text == "Page").BoundingBox.Top, 0, page.Height);
+                var word = words.Single(w => w.Text == "Page");
+                Assert.InRange(word.BoundingBox.Top, 0, page.Height);
+                Assert.Equal(TextOrientation.Horizontal, word.TextOrientation);
                 Assert.InRange(page.Height - words.Single(w => w.Text == "Head").BoundingBox.Top, 0, 20);
                 Assert.InRange(words.Single(w => w.Text == "Foot").BoundingBox.Bottom, 0, 20);
-                Assert.Single(page.GetImages());
+                var logo = Assert.Single(page.GetImages()).BoundingBox;
+                Assert.Equal((page.Width / 2, page.Height - 40), (Math.Round(logo.Centroid.X, 1), Math.Round(logo.Top, 1)));
             }
         }
 
