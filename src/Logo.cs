@@ -38,23 +38,23 @@ namespace com.peldero {
             if (imagewidth != imageheight || w != h) {
                 //第一次，按比例缩放
                 if (imagewidth >= imageheight) {//水平长
-                    multi = (float)imagewidth / (float)w;
+                    multi = imagewidth / w;
                     tmpW = w;
-                    tmpH = (float)imageheight / multi;
+                    tmpH = imageheight / multi;
                     // If the height still does not fit, the image is shrunk again to the box
                     // height, with the width reduced by the same ratio.
                     if (tmpH > h) {//纵向长度超出该域的高，则按纵向再缩小
-                        multi = (float)tmpH / (float)h;
+                        multi = tmpH / h;
                         tmpH = h;
                         tmpW = w / multi;
                     }
                 } else {
                     if (imageheight > imagewidth) {//垂直长
-                        multi = (float)imageheight / (float)h;
-                        tmpW = (float)imagewidth / multi;
+                        multi = imageheight / h;
+                        tmpW = imagewidth / multi;
                         tmpH = h;
                         if (tmpW > w) {//横向长度超出该域的宽，则按横向再缩小
-                            multi = (float)tmpW / (float)w;
+                            multi = tmpW / w;
                             tmpW = w;
                             tmpH = h / multi;
                         }
