@@ -33,10 +33,10 @@ namespace com.peldero {
                 PdfImportedPage page = null;
 
                 // Iterate over all pages of the source file
-                int pageNumber = reader.NumberOfPages;
+                int pageCount = reader.NumberOfPages;
                 PdfContentByte content = writer.DirectContent;
 
-                for (int i = 1; i <= pageNumber; i++) {
+                for (int i = 1; i <= pageCount; i++) {
                     // The page size is set before NewPage, so each output page takes the size of
                     // its source page, rotation included.
                     document.SetPageSize(reader.GetPageSizeWithRotation(i));
@@ -90,10 +90,10 @@ namespace com.peldero {
                 PdfImportedPage page = null;
 
                 // Iterate over all pages of the source file
-                int pageNumber = reader.NumberOfPages;
+                int pageCount = reader.NumberOfPages;
                 PdfContentByte content = writer.DirectContent;
 
-                for (int i = 1; i <= pageNumber; i++) {
+                for (int i = 1; i <= pageCount; i++) {
                     document.SetPageSize(reader.GetPageSizeWithRotation(i));
                     document.NewPage();
 
