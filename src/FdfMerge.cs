@@ -64,8 +64,7 @@ namespace com.peldero {
                 // Keys are cast to string, so a table with non-string keys fails here.
                 foreach (string key in fields.Keys) {
                     if (fields[key] == null) continue;
-                    string val = fields[key].ToString();
-                    form.SetField(key, val);
+                    form.SetField(key, fields[key].ToString());
                 }
                 stamper.FormFlattening = true;
                 stamper.Close();
